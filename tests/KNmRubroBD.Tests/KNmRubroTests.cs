@@ -12,29 +12,36 @@ namespace KNmRubroBD.Tests
     /// <summary>The stand-in application server, hosted on a free port of localhost.</summary>
     public class Server : IDisposable
     {
-        public readonly string Port;
-        public ServiceHost Host;
+        readonly int port;
+        ServiceHost host;
 
         public Server()
         {
             TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
-            Port = ((IPEndPoint)listener.LocalEndpoint).Port.ToString();
+            port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
-            Host = AppServer.Start(int.Parse(Port));
+            host = AppServer.Start(port);
         }
 
         public void Restart()
         {
-            Host.Close();
-            Host = AppServer.Start(int.Parse(Port));
+            host.Close();
+            host = AppServer.Start(port);
         }
 
-        /// <summary>A KNmRubro connected as the COM client does it, logged in as ana.</summary>
-        public KNmRubro Login()
+        /// <summary>A KNmRubro connected as the COM client does it, not logged in yet.</summary>
+        public KNmRubro Connect()
         {
             KNmRubro rubro = new KNmRubro();
-            rubro.Set_Appserver("localhost", Port);
+            rubro.Set_Appserver("localhost", port.ToString());
+            return rubro;
+        }
+
+        /// <summary>A connected KNmRubro, logged in as ana.</summary>
+        public KNmRubro Login()
+        {
+            KNmRubro rubro = Connect();
             object dataOut;
             string error;
             Assert.Equal(0, rubro.ProgramLogin(new object[] { "ana", "clave" }, out dataOut, out error));
@@ -43,7 +50,7 @@ namespace KNmRubroBD.Tests
 
         public void Dispose()
         {
-            Host.Close();
+            host.Close();
         }
     }
 
@@ -61,8 +68,7 @@ namespace KNmRubroBD.Tests
         [Fact]
         public void ProgramLogin_returns_the_user_or_the_servers_error()
         {
-            KNmRubro rubro = new KNmRubro();
-            rubro.Set_Appserver("localhost", server.Port);
+            KNmRubro rubro = server.Connect();
             object dataOut;
             string error;
             Assert.Equal(0, rubro.ProgramLogin(new object[] { "ana", "clave" }, out dataOut, out error));
@@ -160,8 +166,7 @@ namespace KNmRubroBD.Tests
         [Fact]
         public void A_server_fault_becomes_a_COMException_with_its_message()
         {
-            KNmRubro rubro = new KNmRubro();
-            rubro.Set_Appserver("localhost", server.Port);
+            KNmRubro rubro = server.Connect();
             Assert.Equal("GenerarRMT: la sesión no ha ingresado", Assert.Throws<COMException>(() => rubro.GenerarRMT(new object[0])).Message);
         }
     }
