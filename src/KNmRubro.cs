@@ -45,8 +45,9 @@ namespace KNmRubroBD
 
         #region "AppServer"
         /// <summary>
-        /// A communication failure or a timeout leads to one reconnect and one retry. A fault, or
-        /// any other error, becomes a COMException with no retry.
+        /// A communication failure leads to one reconnect and one retry. A timeout leads to a reconnect
+        /// and a COMException, with no retry, as the server may have applied the delta already. A
+        /// fault, or any other error, becomes a COMException with no retry.
         /// </summary>
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
@@ -70,8 +71,7 @@ namespace KNmRubroBD
             catch (TimeoutException tEx)
             {
                 InicializaServer();
-                object tempVar3 = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return ((tempVar3 != null) ? tempVar3 : System.DBNull.Value);
+                throw new COMException(tEx.GetType().FullName + Message);
             }
             catch (Exception e)
             {
@@ -102,9 +102,8 @@ namespace KNmRubroBD
             {
                 object res;
                 res = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref pparams, ref OwnerData);
-                // The parameters changed by the service are not copied back. The caller always
-                // gets "" in Params.
-                Params = "";
+                // The parameters as the service gave them back are returned to the caller.
+                Params = pparams;
                 return res;
             }
             catch (FaultException fEx)
@@ -116,14 +115,14 @@ namespace KNmRubroBD
                 //Deduzco que la causa es que el dominio se reinicio, por lo tanto vuelvo a llamar el proveedor
                 InicializaServer();
                 object res = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref pparams, ref OwnerData);
-                Params = "";
+                Params = pparams;
                 return res;
             }
             catch (TimeoutException tEx)
             {
                 InicializaServer();
                 object res = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref pparams, ref OwnerData);
-                Params = "";
+                Params = pparams;
                 return res;
             }
             catch (Exception e)
@@ -496,9 +495,8 @@ namespace KNmRubroBD
             }
             catch (CommunicationException cEx)
             {
-                // Both the connection and timeout paths reconnect and run the SQL once more. If
-                // the first attempt reached the server before the failure, the statement may be
-                // applied twice.
+                // A connection failure reconnects and runs the SQL once more. A timeout reconnects
+                // but does not send the SQL again, as the server may have run it already.
                 InicializaServer();
                 object[] pDataIN_x;
                 object[] pDataOUT_x;
@@ -511,13 +509,7 @@ namespace KNmRubroBD
             catch (TimeoutException tEx)
             {
                 InicializaServer();
-                object[] pDataIN_x;
-                object[] pDataOUT_x;
-                int res;
-                pDataIN_x = (System.Object[])pDataIN;
-                res = com.EjecutarSQL(pDataIN_x, out pDataOUT_x, out pStError);
-                pDataOUT = pDataOUT_x;
-                return res;
+                throw new COMException(tEx.GetType().FullName + "  " + Message);
             }
             catch (Exception e)
             {
@@ -532,7 +524,9 @@ namespace KNmRubroBD
             // These values are kept so InicializaServer can rebuild the channel after a drop.
             g_valueA = valueA;
             g_valueB = valueB;
-            // The new channel replaces the old reference without closing or aborting it.
+            // The old channel is aborted before the new one replaces it, so its connection is released.
+            if (com != null)
+                ((IClientChannel)com).Abort();
             com = new KactusDiscovery.ServiceWrapper<KNmRubroBD.ServiceReference.IKNmRubroWCF>(valueA, valueB).Channel;
         }
 

@@ -8,6 +8,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.ServiceModel;
 using System.Threading;
+using System.Xml;
 using KNmRubroBD.ServiceReference;
 using Microsoft.Data.Sqlite;
 
@@ -34,7 +35,9 @@ namespace KNmRubroWCF
         public static ServiceHost Start(int port)
         {
             ServiceHost host = new ServiceHost(typeof(AppServer));
-            host.AddServiceEndpoint(typeof(IKNmRubroWCF), new NetTcpBinding(SecurityMode.None), "net.tcp://localhost:" + port + "/IKNmRubroWCF");
+            NetTcpBinding binding = new NetTcpBinding(SecurityMode.None) { MaxReceivedMessageSize = int.MaxValue,
+                MaxBufferSize = int.MaxValue, ReaderQuotas = XmlDictionaryReaderQuotas.Max };
+            host.AddServiceEndpoint(typeof(IKNmRubroWCF), binding, "net.tcp://localhost:" + port + "/IKNmRubroWCF");
             host.Open();
             return host;
         }

@@ -81,7 +81,7 @@ namespace KNmRubroBD.Tests
         public void AS_GetRecords_gives_back_the_packet_of_AS_ApplyUpdates()
         {
             KNmRubro rubro = server.Login();
-            byte[] packet = { 1, 2, 3 };
+            byte[] packet = new byte[100000];
             Assert.Equal(DBNull.Value, rubro.AS_ApplyUpdates("Rubros", packet, 0, out count, ref ownerData));
             Assert.Equal(0, count);
             object prms = DBNull.Value;
@@ -90,14 +90,14 @@ namespace KNmRubroBD.Tests
         }
 
         [Fact]
-        public void AS_GetRecords_sends_Params_as_an_array_and_returns_it_empty()
+        public void AS_GetRecords_sends_Params_as_an_array_and_returns_the_services_Params()
         {
             KNmRubro rubro = server.Login();
             foreach (object[] sent in new[] { new object[] { DBNull.Value, "" }, new object[] { 7, "7" }, new object[] { new object[] { "a", 2 }, "a,2" } })
             {
                 object prms = sent[0];
                 rubro.AS_GetRecords("Parametros", -1, out count, 0, "", ref prms, ref ownerData);
-                Assert.Equal("", prms);
+                Assert.Equal(sent[1], string.Join(",", (object[])prms));
                 Assert.Equal(sent[1], rubro.AS_GetParams("Parametros", ref ownerData));
             }
         }
@@ -174,16 +174,24 @@ namespace KNmRubroBD.Tests
     public class ReconnectTests
     {
         [Fact]
-        public void AS_GetRecords_logs_in_again_after_a_server_restart_and_retries()
+        public void After_a_server_restart_AS_GetRecords_logs_in_again_and_retries_but_no_write_is_sent_again()
         {
             using (Server server = new Server())
             {
                 KNmRubro rubro = server.Login();
-                object ownerData = null, prms = DBNull.Value;
+                object ownerData = null, prms = DBNull.Value, rows;
                 int count;
+                string error;
                 rubro.AS_ApplyUpdates("Reinicio", "paquete", 0, out count, ref ownerData);
                 server.Restart();
                 Assert.Equal("paquete", rubro.AS_GetRecords("Reinicio", -1, out count, 0, "", ref prms, ref ownerData));
+                // Here the first call after a restart times out, and a write that timed out may have run.
+                server.Restart();
+                Assert.Contains("TimeoutException", Assert.Throws<COMException>(() => rubro.AS_ApplyUpdates("Reinicio", "otro", 0, out count, ref ownerData)).Message);
+                Assert.Equal("paquete", rubro.AS_GetRecords("Reinicio", -1, out count, 0, "", ref prms, ref ownerData));
+                server.Restart();
+                Assert.Contains("TimeoutException", Assert.Throws<COMException>(() => rubro.EjecutarSQL(new object[] { "create table reinicio(a)" }, out rows, out error)).Message);
+                Assert.Equal(1, rubro.EjecutarSQL(new object[] { "select * from reinicio" }, out rows, out error));
             }
         }
 
