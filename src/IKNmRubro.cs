@@ -11,7 +11,7 @@ namespace KNmRubroBD
     [ComVisible(true), Guid("9A2A8FB9-280A-4CCE-A510-C422EA524F26")]
     public interface IKNmRubro
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string host, string port);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();

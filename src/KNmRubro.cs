@@ -17,8 +17,8 @@ namespace KNmRubroBD
         object g_data_in = null;
         object g_data_out = null;
         String g_Txterror = null;
-        String g_valueA = null;
-        String g_valueB = null;
+        String g_host = null;
+        String g_port = null;
 
         /// <summary>
         /// Rebuilds the channel and logs in again. The retry paths call this before repeating the
@@ -30,7 +30,7 @@ namespace KNmRubroBD
             // Connect again with the two values stored by the last Set_Appserver call. If
             // Set_Appserver was never called, both are null and the new channel is built from
             // nulls.
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             int res;
             // Login replays the input saved by the last ProgramLogin call. If login was never
             // called, it sends null, which the cast inside ProgramLogin lets through as a null
@@ -519,15 +519,15 @@ namespace KNmRubroBD
 		#endregion
 
         //Comienzo de metodos para Comunicacion
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
             // These values are kept so InicializaServer can rebuild the channel after a drop.
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = host;
+            g_port = port;
             // The old channel is aborted before the new one replaces it, so its connection is released.
             if (com != null)
                 ((IClientChannel)com).Abort();
-            com = new KactusDiscovery.ServiceWrapper<KNmRubroBD.ServiceReference.IKNmRubroWCF>(valueA, valueB).Channel;
+            com = new KactusDiscovery.ServiceWrapper<KNmRubroBD.ServiceReference.IKNmRubroWCF>(host, port).Channel;
         }
 
         private void OnChannelFaulted(object sender, EventArgs e)
