@@ -53,9 +53,8 @@ namespace KNmRubroBD
         {
             try
             {
-                object tempVar = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 // A null result is turned into DBNull so the COM client receives an empty Variant.
-                return ((tempVar != null) ? tempVar : System.DBNull.Value);
+                return com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData) ?? System.DBNull.Value;
             }
             catch (FaultException fEx)
             {
@@ -65,8 +64,7 @@ namespace KNmRubroBD
             {
                 //Deduzco que la causa es que el dominio se reinicio, por lo tanto vuelvo a llamar el proveedor
                 InicializaServer();
-                object tempVar2 = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return ((tempVar2 != null) ? tempVar2 : System.DBNull.Value);
+                return com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData) ?? System.DBNull.Value;
             }
             catch (TimeoutException tEx)
             {
@@ -89,13 +87,12 @@ namespace KNmRubroBD
             if (Params is System.DBNull)
                 Params = "";
             object[] pparams;
-            // DBNull was already replaced with "" above, so only the array test matters here.
-            if (Params is object[] && !(Params is System.DBNull))
+            if (Params is object[])
                 pparams = (object[])Params;
             else
             {
                 pparams = new object[1];
-                pparams[0] = (object)Params;
+                pparams[0] = Params;
             }
 
             try
@@ -180,8 +177,7 @@ namespace KNmRubroBD
             {
                 //Deduzco que la causa es que el dominio se reinicio, por lo tanto vuelvo a llamar el proveedor
                 InicializaServer();
-                object res = com.AS_GetProviderNames();
-                return res;
+                return com.AS_GetProviderNames();
             }
             catch (TimeoutException tEx)
             {
@@ -196,8 +192,7 @@ namespace KNmRubroBD
         {
             try
             {
-                object res = com.AS_GetParams(ProviderName, ref OwnerData);
-                return res;
+                return com.AS_GetParams(ProviderName, ref OwnerData);
             }
             catch (FaultException fEx)
             {
@@ -207,8 +202,7 @@ namespace KNmRubroBD
             {
                 //Deduzco que la causa es que el dominio se reinicio, por lo tanto vuelvo a llamar el proveedor
                 InicializaServer();
-                object res = com.AS_GetParams(ProviderName, ref OwnerData);
-                return res;
+                return com.AS_GetParams(ProviderName, ref OwnerData);
             }
             catch (TimeoutException tEx)
             {
@@ -328,9 +322,9 @@ namespace KNmRubroBD
             try
             {
                 object[] pDataOUT_x;
-                int tempVar = com.Generic(pDataIN_x, out pDataOUT_x);
+                int res = com.Generic(pDataIN_x, out pDataOUT_x);
                 pDataOUT = pDataOUT_x;
-                return tempVar;
+                return res;
             }
             catch (FaultException fEx)
             {
@@ -431,9 +425,7 @@ namespace KNmRubroBD
             {
                 object[] data_in;
                 data_in = (System.Object[])pDataIN;
-                int res;
-                res = com.GenerarRMT(data_in);
-                return res;
+                return com.GenerarRMT(data_in);
             }
             catch (FaultException fEx)
             {
